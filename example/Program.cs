@@ -30,7 +30,6 @@ while ((line = System.Console.ReadLine()) != null)
   System.Console.WriteLine("> " + line);
   string[] command = line.Split(' ', 2);
   string argument = command.Length > 1 ? command[1] : "";
-  GuiInputField? box = SearchBox();
   if (command[0] == "show")
   {
     gui.Show();
@@ -38,10 +37,7 @@ while ((line = System.Console.ReadLine()) != null)
   else if (command[0] == "type")
   {
     // Before the first show there is no box to type into.
-    if (box != null)
-    {
-      box.text = argument;
-    }
+    SearchBox()?.text = argument;
   }
   else if (command[0] == "key" && Enum.TryParse(argument, true, out KeyCode key))
   {
@@ -69,7 +65,7 @@ while ((line = System.Console.ReadLine()) != null)
   IEnumerable<string> shown = gui.m_availableRecipes.Select(pair =>
       (pair.Recipe == gui.m_selectedRecipe ? "*" : "") + Localization.instance.Localize(pair.Recipe.m_item.m_itemData.m_shared.m_name));
   System.Console.WriteLine($"  recipes: {string.Join(", ", shown)}");
-  box = SearchBox();
+  GuiInputField? box = SearchBox();
   System.Console.WriteLine($"  box: {(box == null ? "none" : $"\"{box.text}\", focused {box.isFocused}")}; chat has focus {Chat.instance.HasFocus()}");
 }
 
