@@ -23,7 +23,7 @@ public class Main : BaseUnityPlugin
   public static ConfigEntry<KeyCode> FocusKey = null!;
 
 #pragma warning disable IDE1006 // Naming Styles
-  public static ManualLogSource logger = BepInEx.Logging.Logger.CreateLogSource("ValFilter");
+  public static ManualLogSource logger = BepInEx.Logging.Logger.CreateLogSource(pluginName);
 #pragma warning restore IDE1006 // Naming Styles
 
   /// <summary>
