@@ -13,8 +13,8 @@ using Xunit.Sdk;
 namespace Tests;
 
 // The plug-in keeps its state in statics, so the tests share one game and one plug-in and run in
-// name order, each leaving the panel closed.
-[TestCaseOrderer("Tests.ByName", "Tests")]
+// the order they are written, each leaving the panel closed.
+[TestCaseOrderer("Tests.InWrittenOrder", "Tests")]
 public class PluginTests
 {
   private static readonly Recipe bronzeAxe = new Recipe("$item_axe_bronze");
@@ -39,7 +39,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J1_AwakeBindsSettingsAndPatchesShow()
+  public void AwakeBindsSettingsAndPatchesShow()
   {
     string log = Capture(plugin.Awake);
     Assert.Contains("ValFilter 0.1.1 loaded", log);
@@ -63,7 +63,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J2_BoxSitsRightOfUpgradeTabAndIsReused()
+  public void BoxSitsRightOfUpgradeTabAndIsReused()
   {
     GuiInputField box = Box()!;
     gui.Show();
@@ -80,7 +80,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J3_TypingNarrowsAndRepacksTheList()
+  public void TypingNarrowsAndRepacksTheList()
   {
     gui.Show();
     gui.m_selectedRecipe = flintAxe;
@@ -96,7 +96,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J3_MatchRules()
+  public void MatchRules()
   {
     gui.Show();
     GuiInputField box = Box()!;
@@ -119,7 +119,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J4_RebuildKeepsFilterAndLosesNoRecipe()
+  public void RebuildKeepsFilterAndLosesNoRecipe()
   {
     gui.Show();
     Box()!.text = "axe";
@@ -133,7 +133,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J5_FocusKeyFocusesBox()
+  public void FocusKeyFocusesBox()
   {
     gui.Show();
     Press(KeyCode.G);
@@ -144,7 +144,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J5_FocusKeyRefusals()
+  public void FocusKeyRefusals()
   {
     // The panel is closed.
     Press(KeyCode.F);
@@ -170,7 +170,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J6_FocusedBoxTellsGameChatHasFocus()
+  public void FocusedBoxTellsGameChatHasFocus()
   {
     gui.Show();
     Assert.False(Chat.instance.HasFocus());
@@ -181,7 +181,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J7_HideClearsAndUnfocusesBox()
+  public void HideClearsAndUnfocusesBox()
   {
     gui.Show();
     Box()!.text = "axe";
@@ -195,7 +195,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J7_ClearOnCloseOffKeepsTermForNextOpening()
+  public void ClearOnCloseOffKeepsTermForNextOpening()
   {
     Main.ClearOnClose.Value = false;
     gui.Show();
@@ -209,7 +209,7 @@ public class PluginTests
   }
 
   [Fact]
-  public void J8_UnloadRemovesOnlyThisPluginsPatches()
+  public void UnloadRemovesOnlyThisPluginsPatches()
   {
     Harmony other = new Harmony("tests.other");
     other.Patch(AccessTools.Method(typeof(InventoryGui), nameof(InventoryGui.Hide)),
@@ -259,8 +259,9 @@ public class PluginTests
   }
 }
 
-public class ByName : ITestCaseOrderer
+// Metadata tokens follow the order in which the methods are written.
+public class InWrittenOrder : ITestCaseOrderer
 {
   public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase =>
-      testCases.OrderBy(testCase => testCase.TestMethod.Method.Name, StringComparer.Ordinal);
+      testCases.OrderBy(testCase => testCase.TestMethod.Method.ToRuntimeMethod().MetadataToken);
 }
